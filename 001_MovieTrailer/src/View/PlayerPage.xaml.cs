@@ -1,0 +1,13 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace MovieTrailer.View {
+    [XamlCompilation (XamlCompilationOptions.Compile)]
+    public partial class PlayerPage : ContentPage {
+        public PlayerPage()
+        {
+            // Video source binds to SelectedMovie.Url, so callers must set BindingContext.
+            InitializeComponent ();
+        }
+    }
+}
