@@ -3,7 +3,7 @@ using Xamarin.Forms;
 namespace MovieTrailer.CustomRenderers
 {
     //Custom view that represents AdMobBanner
-    public class AdBanner : View
+    public class AdBanner : Xamarin.Forms.View
     {
         //Create sizes based on https://developers.google.com/admob/android/banner#banner_sizes 
         public enum Sizes

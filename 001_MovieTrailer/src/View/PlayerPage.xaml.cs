@@ -6,7 +6,7 @@ namespace MovieTrailer.View {
     public partial class PlayerPage : ContentPage {
         public PlayerPage()
         {
-            // Video source binds to SelectedMovie.Url, so callers must set BindingContext.
+            // Video source binds to SelectedMovie.FullPath, so callers must set BindingContext.
             InitializeComponent ();
         }
     }
