@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using Android;
 using Firebase.Database;
+using MovieTrailer.Droid;
 using MovieTrailer.ViewModel;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -40,6 +42,20 @@ namespace MovieTrailer.Tests
         protected static string Count(string name) =>
             Database.Child("Users/" + FirebaseHelper.UserId + "/" + name).OnceSingleAsync<FirebaseHelper.Node>().Result?.Key;
 
-        public void Dispose() => Console.SetOut(console);
+        protected static void Launch() => Phone.Launch<MainActivity>();
+
+        /// <summary>A clip in the status folder: a few bytes with an "ftyp" box at byte 4.</summary>
+        protected static void Clip(string name, string content = "clip")
+        {
+            File.WriteAllText(Statuses + name, "\0\0\0\u0018ftypmp42" + content);
+        }
+
+        /// <summary>The app goes to the background once its work has ended.</summary>
+        public void Dispose()
+        {
+            if (Phone.Activity != null)
+                Phone.Background();
+            Console.SetOut(console);
+        }
     }
 }

@@ -1,8 +1,11 @@
 using System;
 using Android.Gms.Ads;
 using MovieTrailer.Droid.CustomRenderers;
+using MovieTrailer.Droid.Services;
 using MovieTrailer.Services;
+using Xamarin.Forms;
 
+[assembly: Dependency(typeof(AdInterstitial_Droid))]
 namespace MovieTrailer.Droid.Services
 {
     public class AdInterstitial_Droid : IAdInterstitial
