@@ -15,5 +15,14 @@ namespace MovieTrailer.Tests
             await FirebaseHelper.AddSave();
             Assert.Equal("2", Count("Save"));
         }
+
+        [Fact]
+        public async Task AnErrorCountsUnderItsZErrorNodeWithTheLatestText()
+        {
+            FirebaseHelper.UserId = "u1";
+            await FirebaseHelper.AddError(3, "first");
+            await FirebaseHelper.AddError(3, "second");
+            Assert.Equal("2 § 3_§_ second", Count("zError3"));
+        }
     }
 }

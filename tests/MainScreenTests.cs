@@ -93,6 +93,7 @@ namespace MovieTrailer.Tests
 
             Phone.Tap("Save");
             Assert.Contains("toast: Clip Already saved", Output);
+            Assert.Equal("1", Count("ClipAlreadySaved"));
             Assert.Equal(3, Directory.GetFiles(Downloads).Length);
 
             Select("b.mp4");
@@ -106,6 +107,7 @@ namespace MovieTrailer.Tests
             Select("gone.mp4");
             Phone.Tap("Save");
             Assert.Contains("toast: Error occured while saving", Output);
+            Assert.StartsWith("1 § 2_§_ ", Count("zError2"));
         }
 
         [Fact]

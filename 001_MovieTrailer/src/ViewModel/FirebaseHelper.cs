@@ -415,14 +415,14 @@ namespace MovieTrailer.ViewModel
             }
         }
         /// <summary>
-        /// Writes to "Error&lt;no&gt;", not to the zError properties set up by AddUser.
+        /// Counts under "zError&lt;no&gt;", set up by AddUser; Key holds "&lt;count&gt; § &lt;no&gt;_§_ &lt;text&gt;".
         /// </summary>
         public static async Task AddError(int no, string error = "")
         {
             try
             {
                 Node node = await firebase
-                   .Child("Users/" + UserId + "/Error" + no.ToString())
+                   .Child("Users/" + UserId + "/zError" + no.ToString())
                    .OnceSingleAsync<Node>();
                 if (node == null)
                 {
@@ -430,10 +430,10 @@ namespace MovieTrailer.ViewModel
                     node.Key = "0";
                 }
                 await firebase
-                .Child("Users/" + UserId + "/Error" + no.ToString())
+                .Child("Users/" + UserId + "/zError" + no.ToString())
                 .PutAsync(new
                 {
-                    Key = (int.Parse(node.Key) + 1).ToString() + " § " + no.ToString() + "_§_ " + error,
+                    Key = (int.Parse(node.Key.Split(new[] { " § " }, StringSplitOptions.None)[0]) + 1).ToString() + " § " + no.ToString() + "_§_ " + error,
                     Lastupdated = DateTime.Now.Ticks.ToString(),
                 });
             }

@@ -251,6 +251,7 @@ namespace MovieTrailer.ViewModel
                             if (hashLHS == hashrhs)
                             {
                                 UserDialogs.Instance.Toast("Clip Already saved", TimeSpan.FromSeconds(3));
+                                FirebaseHelper.AddClipAlreadySaved();
                                 return;
                             }
 
