@@ -56,19 +56,11 @@ namespace Android.Gms.Ads
         public static readonly AdSize Leaderboard = new AdSize("LEADERBOARD", 728, 90);
         public static readonly AdSize SmartBanner = new AdSize("SMART_BANNER", -1, -2);
 
-        readonly string name;
+        readonly string size;
 
-        AdSize(string name, int width, int height)
-        {
-            this.name = name;
-            Width = width;
-            Height = height;
-        }
+        AdSize(string name, int width, int height) => size = name + " " + width + "x" + height;
 
-        public int Width { get; }
-        public int Height { get; }
-
-        public override string ToString() => name + " " + Width + "x" + Height;
+        public override string ToString() => size;
     }
 
     /// <summary>The screen shows it as its size and whether its banner has loaded.</summary>

@@ -5,8 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using System.Security.Cryptography;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Android;
@@ -77,27 +75,16 @@ namespace Xamarin.Forms
             public void BeginInvokeOnMainThread(Action action) => Phone.Later(action, 0);
             public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
             public void QuitApplication() => activity.Finish();
-            public void OpenUriAction(Uri uri) => Console.WriteLine("browser: " + uri);
-
-            public string GetHash(string input) => GetMD5Hash(input);
-
-            public string GetMD5Hash(string input)
-            {
-                using (var md5 = MD5.Create())
-                    return BitConverter.ToString(md5.ComputeHash(Encoding.UTF8.GetBytes(input))).Replace("-", "");
-            }
-
             public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => 14;
             public Color GetNamedColor(string name) => Color.Default;
             public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest();
             public Ticker CreateTicker() => throw new NotSupportedException("no animations on the stand-in phone");
             public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => throw new NotSupportedException("no network on the stand-in phone");
             public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("no isolated storage on the stand-in phone");
-            public void StartTimer(TimeSpan interval, Func<bool> callback) => Phone.Later(() =>
-            {
-                if (callback())
-                    StartTimer(interval, callback);
-            }, (int)interval.TotalMilliseconds);
+            public void StartTimer(TimeSpan interval, Func<bool> callback) => throw new NotSupportedException("no timers on the stand-in phone");
+            public void OpenUriAction(Uri uri) => throw new NotSupportedException("Device.OpenUri is not used; Browser stands in");
+            public string GetHash(string input) => throw new NotSupportedException("no image cache on the stand-in phone");
+            public string GetMD5Hash(string input) => GetHash(input);
         }
     }
 }
