@@ -34,6 +34,21 @@ namespace MovieTrailer.Tests
             Launch();
             Assert.Equal(id, FirebaseHelper.UserId);
             Assert.Equal("3", Count("Start"));
+            Phone.Background();
+
+            // Where the Data file can't be written, the app's own properties keep the new id.
+            Directory.Delete(Downloads, true);
+            Directory.CreateDirectory(Downloads + "Data");
+            FirebaseHelper.UserId = "0";
+            Launch();
+            id = FirebaseHelper.UserId;
+            Assert.StartsWith("1_", id);
+            Assert.StartsWith("1 § 10_§_ ", Count("zError10"));
+            Phone.Background();
+            FirebaseHelper.UserId = "0";
+            Launch();
+            Assert.Equal(id, FirebaseHelper.UserId);
+            Assert.Equal("2", Count("Start"));
         }
 
         [Fact]

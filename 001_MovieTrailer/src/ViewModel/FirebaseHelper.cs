@@ -182,6 +182,10 @@ namespace MovieTrailer.ViewModel
                         Key = total,
                         UID = DateTime.Now.Ticks.ToString(),
                     });
+                // The id is saved in both places so either one can restore it on a later start.
+                Application.Current.Properties["UserID"] = id;
+                // Not awaited, so the method can return before the properties are saved.
+                Application.Current.SavePropertiesAsync();
                 string mdc = @"/storage/emulated/0/DCIM/WhatsAppStatusDownloads/";
                 if (!Directory.Exists(mdc))
                     Directory.CreateDirectory(mdc);
@@ -189,15 +193,11 @@ namespace MovieTrailer.ViewModel
                 // WriteAllText can open it.
                 File.CreateText(mdc + "Data").Dispose();
                 File.WriteAllText(mdc + "Data", id);
-                // The id is saved in both places so either one can restore it on a later start.
-                Application.Current.Properties["UserID"] = id;
-                // Not awaited, so the method can return before the properties are saved.
-                Application.Current.SavePropertiesAsync();
             }
             catch (Exception ex)
             {
-                // Also not awaited. Any failure along the way skips all the remaining writes,
-                // including the saving of the id locally.
+                // Also not awaited. Any failure along the way skips all the remaining writes; once
+                // the database writes are done the id is already in the app properties.
                 AddError(10, ex.Message);
             }
         }
@@ -347,8 +347,8 @@ namespace MovieTrailer.ViewModel
                 }
                 if (appversion < int.Parse(node.Key))
                 {
-                    // The alert is not awaited, so closeApplication runs right after it is shown.
-                    UserDialogs.Instance.Alert("Kindly update the app"); ;
+                    // closeApplication runs once the alert is closed.
+                    await UserDialogs.Instance.AlertAsync("Kindly update the app");
 
                     DependencyService.Get<ICloseApplication>().closeApplication();
                 }
