@@ -38,6 +38,9 @@ namespace MovieTrailer.Tests
 
         protected string Output => output.ToString();
 
+        /// <summary>Whether the last loading dialog shown has been hidden.</summary>
+        protected bool LoadingHidden => Output.LastIndexOf("loading hidden") > Output.LastIndexOf("loading: ");
+
         /// <summary>Key of the node Users/&lt;UserId&gt;/&lt;name&gt;, or null where there is none.</summary>
         protected static string Count(string name) =>
             Database.Child("Users/" + FirebaseHelper.UserId + "/" + name).OnceSingleAsync<FirebaseHelper.Node>().Result?.Key;

@@ -93,6 +93,7 @@ namespace MovieTrailer.Tests
 
             Phone.Tap("Save");
             Assert.Contains("toast: Clip Already saved", Output);
+            Assert.True(LoadingHidden);
             Assert.Equal("1", Count("ClipAlreadySaved"));
             Assert.Equal(3, Directory.GetFiles(Downloads).Length);
 
@@ -115,12 +116,21 @@ namespace MovieTrailer.Tests
         {
             Clip("a.mp4", "first");
             Clip("b.mp4", "second");
+            Clip("gone.mp4");
             Launch();
+            File.Delete(Statuses + "gone.mp4");
             Phone.Tap("Save All");
             AssertSaved("a.mp4", Downloads + "a.mp4");
             AssertSaved("b.mp4", Downloads + "b.mp4");
+            Assert.Contains("toast: Error occured while saving", Output);
+            Assert.StartsWith("1 § 6_§_ ", Count("zError6"));
+            Phone.Background();
+
+            Launch();
+            Phone.Tap("Save All");
             Assert.Contains("toast: All videos saved", Output);
-            Assert.Equal("1", Count("SaveAll"));
+            Assert.Equal(2, Directory.GetFiles(Downloads, "*.mp4").Length);
+            Assert.Equal("2", Count("SaveAll"));
         }
 
         [Fact]

@@ -11,7 +11,7 @@ namespace Acr.UserDialogs
 
         public void ShowLoading(string title) => Console.WriteLine("loading: " + title);
 
-        public void HideLoading() { }
+        public void HideLoading() => Console.WriteLine("loading hidden");
 
         public void Toast(string message, TimeSpan dismissTimer) => Console.WriteLine("toast: " + message);
 

@@ -252,6 +252,7 @@ namespace MovieTrailer.ViewModel
                             {
                                 UserDialogs.Instance.Toast("Clip Already saved", TimeSpan.FromSeconds(3));
                                 FirebaseHelper.AddClipAlreadySaved();
+                                UserDialogs.Instance.HideLoading();
                                 return;
                             }
 
@@ -400,14 +401,14 @@ namespace MovieTrailer.ViewModel
         });
         /// <summary>
         /// Copies every listed clip. Per-clip failures are handled inside the loop, so the
-        /// remaining clips are still tried and the final toast appears either way.
+        /// remaining clips are still tried; the final toast tells whether any of them failed.
         /// </summary>
         public ICommand SaveAllCommand => new Command(async () =>
         {
             UserDialogs.Instance.ShowLoading("Saving..Wait Please");
             try
             {
-
+                bool allSaved = true;
                 foreach (var clip in WatchList)
                 {
 
@@ -450,23 +451,28 @@ namespace MovieTrailer.ViewModel
                                 }
                                 if (hashLHS != hashrhs)
                                 {
-                                    // Overwrite is true here, so a random prefix that is already
-                                    // taken replaces that file instead of throwing.
-                                    new FileInfo(clip.FullPath).CopyTo(StorageLocation + new Random().Next(0, 100).ToString() + "_" + clip.FileName, true);
+                                    // As in SaveCommand, this copy does not overwrite, so a random
+                                    // prefix that is already taken throws to the catch below.
+                                    new FileInfo(clip.FullPath).CopyTo(StorageLocation + new Random().Next(0, 100).ToString() + "_" + clip.FileName);
                                 }
 
                             }
-
+                            else
+                            {
+                                // No target file exists, so the copy failed for another reason.
+                                throw e;
+                            }
                         }
                         catch (Exception ex)
                         {
+                            allSaved = false;
                             FirebaseHelper.AddError(6, ex.Message);
                         }
                         
                     }
                 }
 
-                UserDialogs.Instance.Toast("All videos saved", TimeSpan.FromSeconds(3));
+                UserDialogs.Instance.Toast(allSaved ? "All videos saved" : "Error occured while saving", TimeSpan.FromSeconds(3));
                 FirebaseHelper.AddSaveAll();
             }
             catch (Exception e)
@@ -530,6 +536,7 @@ namespace MovieTrailer.ViewModel
                 {
                     await UserDialogs.Instance.AlertAsync("Sorry your phone is not compatible with this app... \n we have noted and will add your mobile");
                     Xamarin.Forms.Application.Current.Quit();
+                    return;
                 }
 
                 foreach (var file in df.GetFiles())
@@ -580,17 +587,17 @@ namespace MovieTrailer.ViewModel
                 {
                     UserDialogs.Instance.Alert("No video found in status..Kinldy watch video status to appear here");
                     // The empty-state text replaces the loading text; the grid leaves its loading
-                    // state just below.
+                    // state below.
                     GridVideoLoadingText = " No video found \n Watch them in whatsapp app \n then open this app";
                 }
-                UserDialogs.Instance.HideLoading();
-                GridVideoLoading = false;
             }
             catch (Exception e)
             {
                 UserDialogs.Instance.Alert("Error 404..... ");
                 FirebaseHelper.AddError(9, e.Message);
             }
+            UserDialogs.Instance.HideLoading();
+            GridVideoLoading = false;
             // Cleared after success or failure so a later resume can scan again.
             runing = false;
         }
