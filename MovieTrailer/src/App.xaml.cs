@@ -93,10 +93,10 @@ namespace MovieTrailer
         {
             // The key exists because the constructor runs AddStartsForInterstitial before OnStart
             // subscribes.
-            int Select = int.Parse(Application.Current.Properties["Start"].ToString());
+            int starts = int.Parse(Application.Current.Properties["Start"].ToString());
             // The counter is 0 on the first run, so this fires when it reaches 5, 10 and so on;
             // start limits it to once per process.
-            if (Select != 0 && Select % 5 == 0 && start)
+            if (starts != 0 && starts % 5 == 0 && start)
             {
                 // Cleared before showing so a later load event does not show a second ad.
                 start = false;
