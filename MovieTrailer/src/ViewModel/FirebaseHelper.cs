@@ -81,32 +81,32 @@ namespace MovieTrailer.ViewModel
         /// </summary>
         public static async Task CheckUser()
         {
-            var status = await Permissions.CheckStatusAsync<Permissions.StorageRead>();
-            if (status != PermissionStatus.Granted)
+            var readStatus = await Permissions.CheckStatusAsync<Permissions.StorageRead>();
+            if (readStatus != PermissionStatus.Granted)
             {
                 await Xamarin.Essentials.Permissions.RequestAsync<Permissions.StorageRead>();
             }
 
-            var status1 = await Permissions.CheckStatusAsync<Permissions.StorageWrite>();
-            if (status1 != PermissionStatus.Granted)
+            var writeStatus = await Permissions.CheckStatusAsync<Permissions.StorageWrite>();
+            if (writeStatus != PermissionStatus.Granted)
             {
                 await Xamarin.Essentials.Permissions.RequestAsync<Permissions.StorageWrite>();
             }
             // Runs before the id is resolved, so a forced update closes the app before any user is
             // created.
             await CheckVersion();
-            string mdc = @"/storage/emulated/0/DCIM/WhatsAppStatusDownloads/";
+            string downloadFolder = @"/storage/emulated/0/DCIM/WhatsAppStatusDownloads/";
             // App properties are checked first; the file on shared storage is the fallback, so an
             // id can still be found when app properties do not hold one.
             if (Application.Current.Properties.ContainsKey("UserID"))
             {
                 UserId = Application.Current.Properties["UserID"].ToString();
             }
-            else if (File.Exists(mdc + "Data"))
+            else if (File.Exists(downloadFolder + "Data"))
             {
                 // The file content is used as the id exactly as read, including any trailing
                 // whitespace.
-                UserId = File.ReadAllText(mdc + "Data");
+                UserId = File.ReadAllText(downloadFolder + "Data");
             }
             else
             {
@@ -186,13 +186,13 @@ namespace MovieTrailer.ViewModel
                 Application.Current.Properties["UserID"] = id;
                 // Not awaited, so the method can return before the properties are saved.
                 Application.Current.SavePropertiesAsync();
-                string mdc = @"/storage/emulated/0/DCIM/WhatsAppStatusDownloads/";
-                if (!Directory.Exists(mdc))
-                    Directory.CreateDirectory(mdc);
+                string downloadFolder = @"/storage/emulated/0/DCIM/WhatsAppStatusDownloads/";
+                if (!Directory.Exists(downloadFolder))
+                    Directory.CreateDirectory(downloadFolder);
                 // CreateText truncates or creates the file and is disposed at once, so
                 // WriteAllText can open it.
-                File.CreateText(mdc + "Data").Dispose();
-                File.WriteAllText(mdc + "Data", id);
+                File.CreateText(downloadFolder + "Data").Dispose();
+                File.WriteAllText(downloadFolder + "Data", id);
             }
             catch (Exception ex)
             {
