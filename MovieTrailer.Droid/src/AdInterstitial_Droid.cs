@@ -50,8 +50,7 @@ namespace MovieTrailer.Droid.Services
 
         private void LoadAd()
         {
-            var requestbuiler = new AdRequest.Builder();
-            interstitialAd.LoadAd(requestbuiler.Build());
+            interstitialAd.LoadAd(new AdRequest.Builder().Build());
         }
         public void ShowAd()
         {
